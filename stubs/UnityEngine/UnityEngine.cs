@@ -230,12 +230,14 @@ namespace UnityEngine {
         // Gravity and velocity move the bodies that are not kinematic, a falling sphere that reaches a
         // box stays on its top, and spheres that begin to touch are sent OnCollisionEnter.
         internal static void Step() {
+            List<BoxCollider> boxes = Colliders<BoxCollider>();
             foreach (Rigidbody body in GameObject.All.Select(g => g.GetComponent<Rigidbody>()).Where(b => b && !b.isKinematic)) {
                 body.velocity.y -= 9.81f * PlayerLoop.Step;
                 body.transform.position = body.transform.position + body.velocity * PlayerLoop.Step;
                 SphereCollider sphere = body.GetComponent<SphereCollider>();
-                foreach (BoxCollider box in Colliders<BoxCollider>()) {
-                    if (!sphere || !sphere.enabled || body.velocity.y > 0 || !box.Contains(body.transform.position + Vector3.down * sphere.radius)) continue;
+                if (!sphere || !sphere.enabled) continue;
+                foreach (BoxCollider box in boxes) {
+                    if (body.velocity.y > 0 || !box.Contains(body.transform.position + Vector3.down * sphere.radius)) continue;
                     body.transform.position.y = box.transform.position.y + box.size.y / 2 + sphere.radius;
                     body.velocity.y = 0;
                 }
@@ -245,8 +247,9 @@ namespace UnityEngine {
             foreach (SphereCollider a in spheres) {
                 foreach (SphereCollider b in spheres.Where(b => b != a && (a.transform.position - b.transform.position).magnitude < a.radius + b.radius)) {
                     touching.Add((a, b));
+                    if (Touching.Contains((a, b))) continue;
                     Collision collision = new Collision { collider = b, contacts = new[] { new ContactPoint { point = a.ClosestPoint(b.transform.position) } } };
-                    if (!Touching.Contains((a, b))) a.gameObject.Components.OfType<MonoBehaviour>().ToList().ForEach(s => s.Send("OnCollisionEnter", collision));
+                    a.gameObject.Components.OfType<MonoBehaviour>().ToList().ForEach(s => s.Send("OnCollisionEnter", collision));
                 }
             }
             Touching = touching;
