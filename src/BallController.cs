@@ -10,7 +10,7 @@ public class BallController : MonoBehaviour {
     public bool IsConnected = false;
     public int Score = 0;
     public float MovementSpeed = 25.0f;
-    public float JumpSpeed = 2500.0f;
+    public float JumpSpeed = 5.0f;
     public float MaximumVelocity = 5.0f;
 
     [Header("Sounds")]

@@ -58,6 +58,8 @@ public class GameTests {
         Press(1);
         Assert.InRange(Body(1).velocity.y, Ball(1).JumpSpeed - 1, Ball(1).JumpSpeed);
         Assert.True(Ball(1).Jump.isPlaying);
+        PlayerLoop.Run(1.5f);
+        Assert.Equal(1, Ball(1).transform.position.y);
     }
 
     [Fact]
