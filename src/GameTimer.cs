@@ -53,7 +53,7 @@ public class GameTimer : MonoBehaviour {
         // Set text
         int winner = GetWinner();
         // Winner numbers start at one, matching the player labels rather than list indices.
-        WinnerText.GetComponent<Text>().text = winner != -1 ? "Player " + GetWinner() + " Wins!" : "Tie Game!";
+        WinnerText.GetComponent<Text>().text = winner != -1 ? "Player " + winner + " Wins!" : "Tie Game!";
 
         // Restart game
         Invoke("Restart", 5);
