@@ -28,7 +28,6 @@ public class BallController : MonoBehaviour {
         Rigidbody = GetComponent<Rigidbody>();
         SphereCollider = GetComponent<SphereCollider>();
         MeshRenderer = GetComponent<MeshRenderer>();
-        string[] joysticks = Input.GetJoystickNames();
     }
 
     private void Update() {
